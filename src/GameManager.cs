@@ -8,7 +8,7 @@ using GooglePlayGames;
 using GoogleMobileAds.Api;
 
 public class GameManager : MonoBehaviour {
-	public float shiftSpeed = 10.0f;
+	public float shiftSpeed = -10.0f;
 	public float PermanentShiftSpeed = -2.0f;
 	private bool Shifting = false;
 	
@@ -259,6 +259,13 @@ public class GameManager : MonoBehaviour {
 		if (AdmobBannerView != null) {
 			AdmobBannerView.Hide ();
 		}
+		if (!adIsRemoved && !adBannerStarted) {
+			adBannerStarted = true;
+			AdmobBannerView = new BannerView (GameSettings.admob_banner_id, AdSize.Banner, AdPosition.Bottom);
+			AdmobBannerView.OnAdLoaded += AdmobSuccededToLoad;
+			AdmobBannerView.OnAdFailedToLoad += AdmobFailedToLoad;
+			AdmobBannerView.LoadAd (new AdRequest.Builder ().Build ());
+		}
 
 		ResetZoomToGame ();
 
@@ -293,7 +300,7 @@ public class GameManager : MonoBehaviour {
 		}
 
 		// The counter is reset so the next SpawnPart starts again with StartPart followed by a
-		// ground piece.
+		// road piece.
 		LastSpawnedObject = null;
 		SpawnedParts = 0;
 

@@ -1,0 +1,7 @@
+namespace FxProNS {
+	public enum EffectsQuality {
+		Low,
+		Normal,
+		High
+	}
+}

@@ -1,0 +1,3 @@
+public static class Tags {
+	public const string GAME_CONTROLLER = "GameController";
+}
