@@ -205,7 +205,7 @@ namespace UnityEngine {
 		public static Object Load(string path, Type systemTypeInstance = null) {
 			if (prefabs.TryGetValue(path, out var prefab)) return prefab;
 			var file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-			return File.Exists(file) ? new TextAsset { name = path, text = File.ReadAllText(file) } : null;
+			return File.Exists(file) ? new TextAsset { text = File.ReadAllText(file) } : null;
 		}
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
