@@ -51,8 +51,8 @@ public class CharacterStore : MonoBehaviour {
         foreach (var b in _buttonAddCoins) b.image.color = Color.white;
       }
       // Scale pulses between 1.0 and 1.1: sin maps to 0..1, then times 0.1.
-      float fl = (Mathf.Sin(flashingLeft - Mathf.PI * 0.5f) * 0.5f + 0.5f) * 0.1f;
-      foreach (var b in _buttonAddCoins) b.transform.localScale = new Vector3(1.0f + fl, 1.0f + fl, 1.0f + fl);
+      float pulse = (Mathf.Sin(flashingLeft - Mathf.PI * 0.5f) * 0.5f + 0.5f) * 0.1f;
+      foreach (var b in _buttonAddCoins) b.transform.localScale = new Vector3(1.0f + pulse, 1.0f + pulse, 1.0f + pulse);
     }
   }
 

@@ -114,16 +114,16 @@ public class GameManager : MonoBehaviour {
 		_Instance = this;
 
 		// Both prefab lists are preloaded so the first spawns do not hit Resources.Load mid-game.
-		string[] groundsPrefabs = RoadsPrefabs.Split (',');
-		foreach (string prefab in groundsPrefabs) {
+		string[] prefabNames = RoadsPrefabs.Split (',');
+		foreach (string prefab in prefabNames) {
 			if (!PreloadedObjects.ContainsKey (prefab)) {
 				GameObject loadedObject = (GameObject)Resources.Load (prefab, typeof(GameObject));
 				PreloadedObjects [prefab] = loadedObject;
 			}
 		}
 
-		groundsPrefabs = GroundsPrefabs.Split (',');
-		foreach (string prefab in groundsPrefabs) {
+		prefabNames = GroundsPrefabs.Split (',');
+		foreach (string prefab in prefabNames) {
 			if (!PreloadedObjects.ContainsKey (prefab)) {
 				GameObject loadedObject = (GameObject)Resources.Load (prefab, typeof(GameObject));
 				PreloadedObjects [prefab] = loadedObject;
@@ -195,9 +195,9 @@ public class GameManager : MonoBehaviour {
 		SpawnPart (prefabName, defaultZ);
 	}
 
-	private string RandomElement(string ss) {
-		string[] a = ss.Split (',');
-		return a [UnityEngine.Random.Range (0, a.Length)].Trim();
+	private string RandomElement(string commaSeparated) {
+		string[] elements = commaSeparated.Split (',');
+		return elements [UnityEngine.Random.Range (0, elements.Length)].Trim();
 	}
 
 	void SpawnPart() {
@@ -321,10 +321,10 @@ public class GameManager : MonoBehaviour {
 			t.text = "0";
 		}
 
-		int r = PlayerPrefs.GetInt ("best_score");
+		int bestScore = PlayerPrefs.GetInt ("best_score");
 
 		foreach (Text t in IngameBestScore) {
-			t.text = "Best: " + r;
+			t.text = "Best: " + bestScore;
 		}
 	}
 
@@ -399,8 +399,8 @@ public class GameManager : MonoBehaviour {
 
 		// At most three parts are spawned per frame. This keeps a large gap from stalling a single
 		// frame, and the rest are filled in over following frames.
-		int rt = 0;
-		while (LastSpawnedObject.GetComponent<Collider> ().bounds.max.z < GetComponent<Collider> ().bounds.max.z && (rt++)<3) {
+		int spawnedThisFrame = 0;
+		while (LastSpawnedObject.GetComponent<Collider> ().bounds.max.z < GetComponent<Collider> ().bounds.max.z && (spawnedThisFrame++)<3) {
 			SpawnPart();
 		}
 	}
