@@ -87,7 +87,7 @@ public class GameManager : MonoBehaviour {
 			GameObject loadedObject = (GameObject)Resources.Load (name, typeof(GameObject));
 			PreloadedObjects [name] = loadedObject;
 		}
-		return (GameObject)Instantiate (PreloadedObjects [name]);
+		return Instantiate (PreloadedObjects [name]);
 	}
 
 	public void DestroyObjectInDead(GameObject dead) {
@@ -291,8 +291,6 @@ public class GameManager : MonoBehaviour {
 		Hero.AddComponent<AudioListener> ();
 
 		// The hero is created before the parts, since SpawnPart reads its HeroController score.
-		float characterHeight = Hero.GetComponent<Collider> ().bounds.extents.y - Hero.GetComponent<Collider> ().bounds.center.y;
-
 		// Old parts stay under GroundControl as inactive children. They are only pooled here, not
 		// destroyed, so the next spawn can reuse them.
 		for (int i=0;i<GroundControl.childCount;i++) {

@@ -43,7 +43,7 @@ using UnityEngine.UI;
 				text.text = "0";
 			}
 			foreach (Text text in TotalCoins) {
-				text.text = string.Empty + newTotalCoins.ToString ();
+				text.text = newTotalCoins.ToString ();
 			}
 		}
 	}
